@@ -90,7 +90,7 @@ public class GlobalManager : MonoBehaviour
 		{
 			for (int i = 0; i < levelMax; i++)
 			{
-				levelButtons[i].title.TextKey = "LEVEL" + i;
+				levelButtons[i].title.TextKey = "LEVEL" + (i + 1);
 			}
 		}
 	}

@@ -126,11 +126,10 @@ public class PlayerController : MonoBehaviour
             LANRIDORVariables.Instance.LoadVariable("%PICK_TIME%");
             if (LANRIDORVariables.Instance.HasVariable("%PICK_TIME%"))
                 pickTime = LANRIDORVariables.Instance.GetVariable("%PICK_TIME%");
-            // This load key has no closing %, but the check below looks for "%PICK_DIST%".
-            LANRIDORVariables.Instance.LoadVariable("%PICK_DIST");
+            LANRIDORVariables.Instance.LoadVariable("%PICK_DIST%");
             if (LANRIDORVariables.Instance.HasVariable("%PICK_DIST%"))
                 pickUpDistance = LANRIDORVariables.Instance.GetVariable("%PICK_DIST%");
-            LANRIDORVariables.Instance.LoadVariable("%STOP_TIME");
+            LANRIDORVariables.Instance.LoadVariable("%STOP_TIME%");
             if (LANRIDORVariables.Instance.HasVariable("%STOP_TIME%"))
                 waypointStopTime = LANRIDORVariables.Instance.GetVariable("%STOP_TIME%");
         }
