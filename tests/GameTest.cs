@@ -59,6 +59,7 @@ public abstract class GameTest : IDisposable
 	{
 		StartGame();
 		Pc.isActive = false;
+		Time.timeScale = 1f;
 		ClearBots();
 	}
 
@@ -70,6 +71,8 @@ public abstract class GameTest : IDisposable
 			UnityEngine.Object.Destroy(bot);
 		}
 		Level.Bots.Clear();
+		// A stand-in entry keeps the level from being won when a test's own bot dies.
+		Level.Bots.Add(new GameObject("Reserve"));
 		Engine.Step();
 	}
 
@@ -79,7 +82,7 @@ public abstract class GameTest : IDisposable
 	protected static GameObject BotAhead(float distance)
 	{
 		Vector3 ground = Head.position + Head.forward * distance - Vector3.up;
-		GameObject bot = UnityEngine.Object.Instantiate(Level.BotPrefab, ground, Quaternion.identity);
+		GameObject bot = UnityEngine.Object.Instantiate(Level.BotPrefab, ground, Quaternion.LookRotation(-Head.forward));
 		bot.GetComponent<WeaponController>().ChangeWeaponToZERO();
 		Level.Bots.Add(bot);
 		return bot;
@@ -88,7 +91,7 @@ public abstract class GameTest : IDisposable
 	protected static void Wait(float gameSeconds, float frame = 1f / 60f)
 	{
 		float end = Time.time + gameSeconds;
-		for (int i = 0; i < 20000 && Time.time < end; i++)
+		for (int i = 0; i < 20000 && Time.time < end && Time.timeScale > 0f; i++)
 			Engine.Step(frame);
 	}
 }

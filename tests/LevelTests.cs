@@ -28,6 +28,7 @@ public class LevelTests : GameTest
 	public void BotsSpawnOnlyBehindWallsAndFarFromThePlayerArmedByChance()
 	{
 		StartQuietGame();
+		Level.Bots.Clear();
 		Level.player.transform.position = Level.BotSpawnPoints[0].transform.position;
 		Level.SpawnAdditionalBots(6, 8);
 		Assert.Equal(6, Level.Bots.Count);

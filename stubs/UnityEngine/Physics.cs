@@ -235,7 +235,7 @@ namespace UnityEngine
 						if (Math.Abs(d) < best)
 						{
 							best = Math.Abs(d);
-							n = new Vector3(i == 0 ? -d : 0f, i == 1 ? -d : 0f, i == 2 ? -d : 0f);
+							n = new Vector3(i == 0 ? d : 0f, i == 1 ? d : 0f, i == 2 ? d : 0f);
 						}
 			}
 			if (n.sqrMagnitude < 1e-8f)
