@@ -48,7 +48,7 @@ public class LevelTests : GameTest
 	public void ThePlayerWalksTheRouteStoppingAtEachWaypointAndLoops()
 	{
 		LANRIDORVariables.Instance.SaveVariable("%PLAYER_SPEED%", 8f);
-		LANRIDORVariables.Instance.SaveVariable("%STOP_TIME%", 1f);
+		PlayerPrefs.SetFloat("%STOP_TIME%", 1f);
 		StartGame();
 		ClearBots();
 		Transform player = Level.player.transform;

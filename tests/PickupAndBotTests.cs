@@ -39,10 +39,12 @@ public class PickupAndBotTests : GameTest
 	[Fact]
 	public void AFarPickupIgnoresTheGazeAndOnlyUnarmedBotsPickUp()
 	{
-		LANRIDORVariables.Instance.SaveVariable("%PICK_DIST%", 2f);
+		PlayerPrefs.SetFloat("%PICK_DIST%", 2f);
 		StartQuietGame();
 		Pc.isActive = true;
 		PickUpWeapon pickup = Pickup(5, 2, Head.position + Head.forward * 3f);
+		Engine.Step();
+		Head.Rotate(-90f, 0f, 0f);
 		Engine.Step();
 		Head.LookAt(pickup.transform.position);
 		Engine.Steps(150);
