@@ -76,7 +76,6 @@ namespace UnityEngine
 		public void SetInteger(string name, int value) => parameters[name] = value;
 		public void SetBool(string name, bool value) => parameters[name] = value;
 		public int GetInteger(string name) => parameters.TryGetValue(name, out object v) ? (int)v : 0;
-		public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && (bool)v;
 		public void Play(string stateName) => state = stateName;
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { state = state };
 	}

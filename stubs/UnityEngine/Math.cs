@@ -128,11 +128,6 @@ namespace UnityEngine
 			return AxisAngle(0f, 1f, 0f, euler.y) * AxisAngle(1f, 0f, 0f, euler.x) * AxisAngle(0f, 0f, 1f, euler.z);
 		}
 
-		public static Quaternion Euler(float x, float y, float z)
-		{
-			return Euler(new Vector3(x, y, z));
-		}
-
 		public Vector3 eulerAngles
 		{
 			get

@@ -98,7 +98,6 @@ namespace UnityEngine
 
 		public bool activeSelf { get; private set; } = true;
 		public Transform transform { get; private set; }
-		public GameObject gameObject => this;
 
 		public GameObject() : this("New Game Object")
 		{

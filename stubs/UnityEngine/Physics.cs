@@ -146,8 +146,6 @@ namespace UnityEngine
 	{
 		public Collider collider { get; internal set; }
 		public float distance { get; internal set; }
-		public Vector3 point { get; internal set; }
-		public Transform transform => collider.transform;
 	}
 
 	public class Collision
@@ -197,7 +195,7 @@ namespace UnityEngine
 					continue;
 				float t = c.Enter(origin, direction);
 				if (t >= 0f && t <= maxDistance)
-					yield return new RaycastHit { collider = c, distance = t, point = origin + direction * t };
+					yield return new RaycastHit { collider = c, distance = t };
 			}
 		}
 
