@@ -262,12 +262,13 @@ namespace UnityEngine
 						rb.transform.rotation = Quaternion.Euler(rb.angularVelocity * (Mathf.Rad2Deg * dt)) * rb.transform.rotation;
 				}
 			List<Collider> cols = Engine.Live<Collider>().Where(c => c.enabled).ToList();
+			Rigidbody[] bodies = cols.Select(c => c.attachedRigidbody).ToArray();
 			var now = new HashSet<(Collider, Collider)>();
 			for (int i = 0; i < cols.Count; i++)
 				for (int j = i + 1; j < cols.Count; j++)
 				{
 					Collider a = cols[i], b = cols[j];
-					Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+					Rigidbody ra = bodies[i], rb = bodies[j];
 					bool trigger = a.isTrigger || b.isTrigger;
 					if (ra == rb || ignoredLayers.Contains((a.gameObject.layer, b.gameObject.layer)) || !trigger && !Dynamic(ra) && !Dynamic(rb) || !a.enabled || !b.enabled || !Overlaps(a, b))
 						continue;
