@@ -272,7 +272,7 @@ public class PlayerController : MonoBehaviour
             return;
         // The angles are compared with values sampled every updateTime seconds. If the head turned
         // less than rotatingLimitAngle since then, time slows to 0.02.
-        if (Mathf.Abs(relX - relXAnglePrev) > rotatingLimitAngle || Mathf.Abs(relY - relYAnglePrev) > rotatingLimitAngle || Mathf.Abs(relZ - relZAnglePrev) > rotatingLimitAngle)
+        if (Mathf.Abs(Mathf.DeltaAngle(relXAnglePrev, relX)) > rotatingLimitAngle || Mathf.Abs(Mathf.DeltaAngle(relYAnglePrev, relY)) > rotatingLimitAngle || Mathf.Abs(Mathf.DeltaAngle(relZAnglePrev, relZ)) > rotatingLimitAngle)
         {
             Time.timeScale = 1f;
         }

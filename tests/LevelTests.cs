@@ -93,6 +93,9 @@ public class LevelTests : GameTest
 		Engine.Steps(5);
 		Assert.Equal(0.02f, Time.timeScale);
 		Assert.Equal(0.0004f, Time.fixedDeltaTime, 6);
+		Head.Rotate(0f, -3f, 0f);
+		Engine.Steps(3);
+		Assert.Equal(0.02f, Time.timeScale);
 		Head.Rotate(0f, 30f, 0f);
 		Engine.Steps(3);
 		Assert.Equal(1f, Time.timeScale);
