@@ -147,14 +147,8 @@ namespace UnityEngine
 					ey = (float)Math.Atan2(-r20, r00);
 					ez = 0f;
 				}
-				return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
+				return new Vector3(Mathf.Wrap(ex * Mathf.Rad2Deg), Mathf.Wrap(ey * Mathf.Rad2Deg), Mathf.Wrap(ez * Mathf.Rad2Deg));
 			}
-		}
-
-		static float Wrap(float degrees)
-		{
-			degrees %= 360f;
-			return degrees < 0f ? degrees + 360f : degrees;
 		}
 
 		public static Quaternion LookRotation(Vector3 forward)
@@ -233,8 +227,14 @@ namespace UnityEngine
 
 		public static float DeltaAngle(float current, float target)
 		{
-			float delta = (target - current) % 360f;
-			return delta > 180f ? delta - 360f : delta <= -180f ? delta + 360f : delta;
+			float delta = Wrap(target - current);
+			return delta > 180f ? delta - 360f : delta;
+		}
+
+		internal static float Wrap(float degrees)
+		{
+			degrees %= 360f;
+			return degrees < 0f ? degrees + 360f : degrees;
 		}
 	}
 
