@@ -246,9 +246,9 @@ public class LevelController : MonoBehaviour
     {
         int temp;
 
-        // The counter is shared across all bots and never reset. Only points with no wall between
-        // them and the player increase it, so after 250 such misses in total, each later bot can
-        // be skipped on its first visible draw.
+        // The counter is shared across all bots and never reset. Every draw that places no bot
+        // increases it, so after 250 such misses in total, each later bot can be skipped on its
+        // first miss.
         bool spawned = false;
         int counter = 0;
 
@@ -269,7 +269,7 @@ public class LevelController : MonoBehaviour
                         spawned = true;
                     }
                 }
-                else
+                if (!spawned)
                 {
                     counter++;
                     if (counter > 250)

@@ -58,7 +58,6 @@ public class Projectile : MonoBehaviour
     {
         if (PenetrateTimer > 0)
         {
-            PenetrateTimer -= Time.deltaTime;
             rb.velocity = MySpeedBeforePenetration;
             if (PenetrateTimer <= 0)
             {

@@ -113,7 +113,7 @@ public class Weapon : MonoBehaviour {
 		}else{
 			if(SameButThrowable) wp.ChangeWeaponTo(SameButThrowable);
 			if(wp.weapons[wp.currentWeaponId-1].SameButThrowable) wp.Throw();
-			else{bulletsInMag++; FireAction();}
+			else{bulletsInMag++; StartCoroutine(FireAction());}
 		}
 	}
 

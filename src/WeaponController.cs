@@ -79,7 +79,7 @@ public class WeaponController : MonoBehaviour {
 				// Keeps the bot's copy of the index in step.
 				if(isBot)GetComponent<BotController>().a = i;
 			}else{
-				weap.weaponObject.SetActive(false);
+				weapons[i].weaponObject.SetActive(false);
 				weapons[i].SetActive(false);
 			}
 		}

@@ -14,9 +14,11 @@ public class characteranimator : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		i--;
-		if(M_Character.velocity.magnitude>0){
+		// Moving against the facing direction counts as backward.
+		float forward = Vector3.Dot(M_Character.velocity, transform.forward);
+		if(M_Character.velocity.magnitude>0 && forward>=0){
 			animator.Play("Run");
-		}else if( M_Character.velocity.magnitude<0){
+		}else if( forward<0){
 			animator.Play("Walking_back");
 		}
 	}

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using BraroLia.Localization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -42,6 +43,12 @@ public class LevelTests : GameTest
 
 		Level.SpawnAdditionalBots(3, -2);
 		Assert.All(Level.Bots.Skip(6), b => Assert.True(b.GetComponent<WeaponController>().isUnarmed));
+
+		Level.MinRadiusToBot = float.MaxValue;
+		Level.BotSpawnPoints.RemoveAll(p => !Physics.Linecast(p.transform.position + Vector3.up, Level.player.transform.position, Level.WallsOnly));
+		Assert.True(Task.Run(() => Level.SpawnAdditionalBots(1, 8)).Wait(5000));
+		Assert.Equal(9, Level.Bots.Count);
+		Assert.True(Logged("Error counter:251"));
 	}
 
 	[Fact]

@@ -106,12 +106,19 @@ public class MenuTests : GameTest
 		Assert.Same(menu.soundDisabled, menu.imageSoundButton.sprite);
 		menu.OnBtnSoundOnOff();
 		Assert.Equal(0.6f, menu.soundSlider.value);
+		menu.soundSlider.value = 0.04f;
+		Engine.Step();
+		menu.OnBtnSoundOnOff();
+		Engine.Step();
+		Assert.True(menu.soundOn);
 
 		menu.musicSlider.value = 0.04f;
 		Engine.Step();
 		Assert.False(menu.musicOn);
 		Assert.Same(menu.musicDisabled, menu.imageMusicButton.sprite);
 		menu.musicSlider.value = 0.06f;
+		Engine.Step();
+		Assert.True(menu.musicOn);
 		Engine.Step();
 		Assert.True(menu.musicOn);
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using BraroLia.Localization;
 using UnityEngine;
 using UnityStandardAssets.Characters.FirstPerson;
@@ -48,8 +49,9 @@ public class WeaponTests : GameTest
 	{
 		StartQuietGame();
 		Wc.ChangeWeaponTo(1);
-		Held.bulletsInMag = 1;
+		Held.bulletsInMag = 0;
 		Wc.Fire();
+		Assert.Equal(1, Count("Bullet(Clone)"));
 		Wait(0.45f);
 		Assert.Equal(9, Wc.currentWeaponId);
 		Assert.Equal(1, Held.bulletsInMag);
@@ -81,6 +83,7 @@ public class WeaponTests : GameTest
 		Wc.ChangeWeaponTo(Wc.weapons[4]);
 		Assert.Equal(4, Wc.currentWeaponId);
 		Assert.Equal(3, Held.bulletsInMag);
+		Assert.True(Held.weaponObject.activeSelf);
 
 		Wc.ChangeWeaponTo(0);
 		Wc.Throw();
@@ -154,7 +157,7 @@ public class WeaponTests : GameTest
 	public void OnlyAPenetratingBulletPassesThroughABodyAndBulletsExpireAfter30Seconds()
 	{
 		StartQuietGame();
-		GameObject near = Still(BotAhead(3f)), far = Still(BotAhead(5f));
+		GameObject near = Still(BotAhead(3f)), far = Still(BotAhead(8f));
 		Wc.ChangeWeaponTo(0);
 		Wc.Fire();
 		Wait(0.6f);
@@ -164,6 +167,11 @@ public class WeaponTests : GameTest
 		near = Still(BotAhead(3f));
 		Wc.ChangeWeaponTo(3);
 		Wc.Fire();
+		Collider bolt = Engine.Live<Projectile>().Single(p => p.Penetrate).GetComponent<Collider>();
+		for (int i = 0; i < 60 && near != null; i++)
+			Engine.Step();
+		Wait(0.2f);
+		Assert.False(bolt.enabled);
 		Wait(0.6f);
 		Assert.True(near == null && far == null);
 		Assert.Equal(3, Game.Kills);

@@ -100,7 +100,7 @@ namespace BraroLia
 			{
 				LANRIDORVariables.Instance.LoadVariable("%AMAZON%");
 
-				if (!LANRIDORVariables.Instance.HasVariable("%AMAZON%")) 
+				if (LANRIDORVariables.Instance.HasVariable("%AMAZON%")) 
 				{
 					reward = LANRIDORVariables.Instance.GetVariable("%AMAZON%");
 				}
@@ -283,9 +283,9 @@ namespace BraroLia
             else
             {
                 PlayerPrefs.SetInt("soundOnOff", 0);
-                // The slider level is saved before muting so that unmuting restores it. The slider
-                // then shows 0 while muted.
-                PlayerPrefs.SetFloat("sound", soundSlider.value);
+                // The slider level is saved before muting so that unmuting restores it; a level
+                // under the mute threshold is not saved. The slider then shows 0 while muted.
+                if (soundSlider.value >= 0.05f) PlayerPrefs.SetFloat("sound", soundSlider.value);
                 soundOn = false;
                 imageSoundButton.sprite = soundDisabled;
                 soundSlider.value = 0.0f;
@@ -304,7 +304,7 @@ namespace BraroLia
             else
             {
                 PlayerPrefs.SetInt("musicOnOff", 0);
-                PlayerPrefs.SetFloat("music", musicSlider.value);
+                if (musicSlider.value >= 0.05f) PlayerPrefs.SetFloat("music", musicSlider.value);
                 musicOn = false;
                 imageMusicButton.sprite = musicDisabled;
                 musicSlider.value = 0.0f;
