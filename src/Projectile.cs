@@ -59,10 +59,6 @@ public class Projectile : MonoBehaviour
         if (PenetrateTimer > 0)
         {
             rb.velocity = MySpeedBeforePenetration;
-            if (PenetrateTimer <= 0)
-            {
-                ActivateColliders(true);
-            }
         }
     }
 
