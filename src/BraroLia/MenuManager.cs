@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using BraroLia;
 using BraroLia.Localization;
-using Google.ProtocolBuffers;
 
 
 namespace BraroLia

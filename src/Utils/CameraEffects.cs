@@ -1,8 +1,6 @@
-using Coffee.UIEffects;
 using BraroLia.Localization;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
 using VRBase;
 
 namespace Utils
