@@ -13,7 +13,7 @@ public class BotController : MonoBehaviour
     /// <summary>
     /// Id of the held weapon; 20 means unarmed.
     /// </summary>
-    public int a;
+    public int weaponId;
     public Animator animator;
     public float speed = 2f;
     public float stopDistance = 1f;
@@ -65,7 +65,7 @@ public class BotController : MonoBehaviour
 
         Vector3 target = LevelController.instance.player.transform.position;
         MoveTo(target, stopDistance);
-        weaponController.ArtTo(target);
+        weaponController.AimArmAt(target);
         weaponController.Fire();
     }
 

@@ -289,14 +289,14 @@ public class LevelController : MonoBehaviour
         if (Armed)
         {
             int random = SpawnableWeapons[Random.Range(0, SpawnableWeapons.Count)];
-            newBot.GetComponent<BotController>().a = random;
+            newBot.GetComponent<BotController>().weaponId = random;
             newBot.GetComponent<WeaponController>().ChangeWeaponTo(random);
         }
         else
         {
             // 20 marks an unarmed bot; PickUpWeapon also treats id 20 as the unarmed state.
-            newBot.GetComponent<BotController>().a = 20;
-            newBot.GetComponent<WeaponController>().ChangeWeaponToZERO();
+            newBot.GetComponent<BotController>().weaponId = 20;
+            newBot.GetComponent<WeaponController>().ChangeWeaponToFists();
         }
         Bots.Add(newBot);
     }
@@ -349,11 +349,11 @@ public class LevelController : MonoBehaviour
     /// </summary>
     public void SpawnNewWeapon(int weaponID, int bulletsAmount, Vector3 posit)
     {
-        GameObject newBot = Instantiate(WeaponSpawnPrefab, posit, Quaternion.identity);
-        newBot.SetActive(true);
-        WeaponSpawnPoints.Add(newBot);
+        GameObject newWeapon = Instantiate(WeaponSpawnPrefab, posit, Quaternion.identity);
+        newWeapon.SetActive(true);
+        WeaponSpawnPoints.Add(newWeapon);
 
-        PickUpWeapon temp = newBot.GetComponent<PickUpWeapon>();
+        PickUpWeapon temp = newWeapon.GetComponent<PickUpWeapon>();
         temp.SetWeapon(weaponID);
         temp.FullyLoaded = false;
         temp.Ammo = bulletsAmount;
@@ -365,11 +365,11 @@ public class LevelController : MonoBehaviour
     {
         if (!checkForTooClose || DistanceToNearestWeaponSpawn(posit) > MinRadiusBetweenWeapons)
         {
-            GameObject newBot = Instantiate(WeaponSpawnPrefab, posit, Quaternion.identity);
-            newBot.SetActive(true);
-            WeaponSpawnPoints.Add(newBot);
+            GameObject newWeapon = Instantiate(WeaponSpawnPrefab, posit, Quaternion.identity);
+            newWeapon.SetActive(true);
+            WeaponSpawnPoints.Add(newWeapon);
 
-            PickUpWeapon temp = newBot.GetComponent<PickUpWeapon>();
+            PickUpWeapon temp = newWeapon.GetComponent<PickUpWeapon>();
             temp.SetWeapon(SpawnableWeapons[Random.Range(0, SpawnableWeapons.Count)]);
             temp.FullyLoaded = true;
 
@@ -381,11 +381,11 @@ public class LevelController : MonoBehaviour
     {
         if (!checkForTooClose || DistanceToNearestWeaponSpawn(posit) > MinRadiusBetweenWeapons)
         {
-            GameObject newBot = Instantiate(WeaponSpawnPrefab, posit, Quaternion.identity);
-            newBot.SetActive(true);
-            WeaponSpawnPoints.Add(newBot);
+            GameObject newWeapon = Instantiate(WeaponSpawnPrefab, posit, Quaternion.identity);
+            newWeapon.SetActive(true);
+            WeaponSpawnPoints.Add(newWeapon);
 
-            PickUpWeapon temp = newBot.GetComponent<PickUpWeapon>();
+            PickUpWeapon temp = newWeapon.GetComponent<PickUpWeapon>();
             temp.SetWeapon(SpawnableWeapons[Random.Range(0, SpawnableWeapons.Count)]);
             temp.FullyLoaded = true;
             spawned = true;

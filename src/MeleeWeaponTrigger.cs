@@ -64,7 +64,7 @@ public class MeleeWeaponTrigger : MonoBehaviour
                     other.GetComponent<Player>().Kill();
                     WeaponController res = other.GetComponent<WeaponController>();
                     if (res != null)
-                        res.ChangeWeaponToZERO();
+                        res.ChangeWeaponToFists();
 
                 }
 
@@ -78,7 +78,7 @@ public class MeleeWeaponTrigger : MonoBehaviour
                     if (weapon.bulletsInMag <= 0)
                     {
                         Instantiate(weapon.SameButThrowable.bulletPrefab, transform.position, transform.rotation);
-                        weapon.wp.ChangeWeaponToZERO();
+                        weapon.wp.ChangeWeaponToFists();
                     }
                 }
             }

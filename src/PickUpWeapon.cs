@@ -52,7 +52,7 @@ public class PickUpWeapon : MonoBehaviour
                 wp.weapons[WeaponId].bulletsInMag = Ammo;
 
             wp.weapons[WeaponId].canFire = true;
-            wp.GetComponent<BotController>().a = WeaponId;
+            wp.GetComponent<BotController>().weaponId = WeaponId;
             wp.GetComponent<BotController>().state = BotController.BotState.RunToPlayer;
             LevelController.instance.RemoveSpawnPoint(this.gameObject);
             // Passes -1, the same value OnTriggerExit sends, so the player's pickup count drops

@@ -40,9 +40,9 @@ public class PlayerController : MonoBehaviour
     [SerializeField]
     private Vector3 maxLimAngles;
 
-    private float relXAnglePrev;
-    private float relYAnglePrev;
-    private float relZAnglePrev;
+    private float headXPrev;
+    private float headYPrev;
+    private float headZPrev;
 
     private float time;
     #endregion
@@ -254,9 +254,9 @@ public class PlayerController : MonoBehaviour
         Quaternion current = head.transform.rotation;
         Quaternion relative = Quaternion.Inverse(transform.rotation) * head.transform.rotation;
 
-        float relX = current.eulerAngles.x;
-        float relY = current.eulerAngles.y;
-        float relZ = current.eulerAngles.z;
+        float headX = current.eulerAngles.x;
+        float headY = current.eulerAngles.y;
+        float headZ = current.eulerAngles.z;
 
         float relXAngle = relative.eulerAngles.x;
         float relYAngle = relative.eulerAngles.y;
@@ -272,7 +272,7 @@ public class PlayerController : MonoBehaviour
             return;
         // The angles are compared with values sampled every updateTime seconds. If the head turned
         // less than rotatingLimitAngle since then, time slows to 0.02.
-        if (Mathf.Abs(Mathf.DeltaAngle(relXAnglePrev, relX)) > rotatingLimitAngle || Mathf.Abs(Mathf.DeltaAngle(relYAnglePrev, relY)) > rotatingLimitAngle || Mathf.Abs(Mathf.DeltaAngle(relZAnglePrev, relZ)) > rotatingLimitAngle)
+        if (Mathf.Abs(Mathf.DeltaAngle(headXPrev, headX)) > rotatingLimitAngle || Mathf.Abs(Mathf.DeltaAngle(headYPrev, headY)) > rotatingLimitAngle || Mathf.Abs(Mathf.DeltaAngle(headZPrev, headZ)) > rotatingLimitAngle)
         {
             Time.timeScale = 1f;
         }
@@ -291,9 +291,9 @@ public class PlayerController : MonoBehaviour
         if (time <= 0)
         {
             time = updateTime;
-            relXAnglePrev = relX;
-            relYAnglePrev = relY;
-            relZAnglePrev = relZ;
+            headXPrev = headX;
+            headYPrev = headY;
+            headZPrev = headZ;
         }
     }
     #endregion

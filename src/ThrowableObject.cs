@@ -89,7 +89,7 @@ public class ThrowableObject : MonoBehaviour
             if (!wc.isUnarmed) {
                 LevelController.instance.SpawnNewWeapon(wc.currentWeaponId, wc.weapons[wc.currentWeaponId].bulletsInMag, other.transform.position + (other.transform.forward * 3f));
             }
-            wc.ChangeWeaponToZERO();
+            wc.ChangeWeaponToFists();
         }
     }
 }

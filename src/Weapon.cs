@@ -107,7 +107,7 @@ public class Weapon : MonoBehaviour {
 				// The throwable gets exactly one round and is armed at once. A bot also switches
 				// to running toward the player.
 				if(SameButThrowable!=null) { wp.ChangeWeaponTo(SameButThrowable); wp.weapons[wp.currentWeaponId].bulletsInMag=1; wp.weapons[wp.currentWeaponId].canFire=true; wp.weapons[wp.currentWeaponId].weaponObject.SetActive(true); if(isBot)wp.GetComponent<BotController>().state=BotController.BotState.RunToPlayer;}
-				else if(isBot)wp.ChangeWeaponToZERO();
+				else if(isBot)wp.ChangeWeaponToFists();
 				else wp.ChangeWeaponTo(0);
 			}else { canFire = true;}
 		}else{

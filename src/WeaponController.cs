@@ -43,9 +43,9 @@ public class WeaponController : MonoBehaviour {
 	public void Fire(){
 		weapons[currentWeaponId].Fire();
 	}
-	public void ArtTo(Vector3 _v){
+	public void AimArmAt(Vector3 target){
 		// Keeps the pitch and yaw from LookAt and zeroes the roll.
-		arm.LookAt(_v); float x = arm.rotation.eulerAngles.x; float y = arm.rotation.eulerAngles.y;
+		arm.LookAt(target); float x = arm.rotation.eulerAngles.x; float y = arm.rotation.eulerAngles.y;
 		arm.rotation = Quaternion.Euler(new Vector3(x, y, 0));
 	}
 	public void ChangeWeaponTo(int id){
@@ -77,7 +77,7 @@ public class WeaponController : MonoBehaviour {
 				weap.weaponObject.SetActive(true);
 				currentWeaponId = i;
 				// Keeps the bot's copy of the index in step.
-				if(isBot)GetComponent<BotController>().a = i;
+				if(isBot)GetComponent<BotController>().weaponId = i;
 			}else{
 				weapons[i].weaponObject.SetActive(false);
 				weapons[i].SetActive(false);
@@ -86,7 +86,7 @@ public class WeaponController : MonoBehaviour {
 		isUnarmed = false;
 		if(!isBot)FireIconVisualizator.instance.SetSprite(weap.weaponType);
 	}
-	public void ChangeWeaponToZERO(){
+	public void ChangeWeaponToFists(){
 		for(int i = 0; i < weapons.Length; i++){
 			weapons[i].weaponObject.SetActive(false);
 			weapons[i].SetActive(false);

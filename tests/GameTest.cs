@@ -83,7 +83,7 @@ public abstract class GameTest : IDisposable
 	{
 		Vector3 ground = Head.position + Head.forward * distance - Vector3.up;
 		GameObject bot = UnityEngine.Object.Instantiate(Level.BotPrefab, ground, Quaternion.LookRotation(-Head.forward));
-		bot.GetComponent<WeaponController>().ChangeWeaponToZERO();
+		bot.GetComponent<WeaponController>().ChangeWeaponToFists();
 		Level.Bots.Add(bot);
 		return bot;
 	}

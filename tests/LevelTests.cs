@@ -38,7 +38,7 @@ public class LevelTests : GameTest
 			Vector3 p = bot.transform.position;
 			Assert.True(Physics.Linecast(p + Vector3.up, Level.player.transform.position, Level.WallsOnly));
 			Assert.True((p - Level.player.transform.position).sqrMagnitude > Level.MinRadiusToBot);
-			Assert.NotEqual(20, bot.GetComponent<BotController>().a);
+			Assert.NotEqual(20, bot.GetComponent<BotController>().weaponId);
 		}
 
 		Level.SpawnAdditionalBots(3, -2);

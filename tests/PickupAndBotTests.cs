@@ -58,7 +58,7 @@ public class PickupAndBotTests : GameTest
 		pickup.BotPickUpWeapon(unarmed);
 		Assert.Equal(5, unarmed.currentWeaponId);
 		Assert.Equal(2, unarmed.weapons[5].bulletsInMag);
-		Assert.Equal(5, unarmed.GetComponent<BotController>().a);
+		Assert.Equal(5, unarmed.GetComponent<BotController>().weaponId);
 		Assert.DoesNotContain(pickup.gameObject, Level.WeaponSpawnPoints);
 	}
 

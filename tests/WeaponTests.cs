@@ -97,7 +97,7 @@ public class WeaponTests : GameTest
 		Assert.Equal(3, Count("Bullet(Clone)"));
 
 		WeaponController bot = Still(BotAhead(6f)).GetComponent<WeaponController>();
-		bot.ArtTo(bot.arm.position + new Vector3(0f, -1f, 1f));
+		bot.AimArmAt(bot.arm.position + new Vector3(0f, -1f, 1f));
 		Assert.Equal(45f, bot.arm.eulerAngles.x, 1);
 		Assert.Equal(0f, bot.arm.eulerAngles.z, 1);
 
