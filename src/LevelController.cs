@@ -147,7 +147,7 @@ public class LevelController : MonoBehaviour
         {
             // Compares kills with Difficulty + 3. Example: 5 kills at difficulty 3 gives 5/6 ≈
             // 0.83, so "Almost passed" is not sent.
-            float percent2pass = (float)GameController.instance.Kills / ((float)(GameController.instance.Difficulty) + 3);
+            float percent2pass = (float)GameController.instance.Kills / (GameController.instance.Difficulty + 3);
             if (percent2pass >= 0.9f)
                 LANRIDORFlurry.Instance.pSetEventStr("Almost passed");
         }

@@ -186,7 +186,6 @@ public class PlayerController : MonoBehaviour
 
         foreach (PickUpWeapon w in weapons)
         {
-            GameObject go = w.gameObject;
             VRBase.VRTimedTrigger trigger = w.GetComponent<VRBase.VRTimedTrigger>();
 
             bool close = Vector3.Distance(w.transform.position, transform.position) < pickUpDistance;

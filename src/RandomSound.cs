@@ -16,9 +16,7 @@ public class RandomSound : MonoBehaviour
     /// </summary>
     IEnumerator Play()
     {
-        int l = sounds.Length;
-        int r = UnityEngine.Random.Range(0, l);
-        snd.clip = sounds[r];
+        snd.clip = sounds[UnityEngine.Random.Range(0, sounds.Length)];
         yield return new WaitForSeconds(1f);
         snd.Play();
     }

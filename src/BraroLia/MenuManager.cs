@@ -183,7 +183,7 @@ namespace BraroLia
                 // Проход по остальным уровням
                 for (int i = 2; i <= levelMax; i++)
                 {
-                    GameObject button = (GameObject)Instantiate(levelButton);
+                    GameObject button = Instantiate(levelButton);
 
                     button.transform.SetParent(panelLevels.transform);
                     button.name = "btnLevel" + i.ToString();
@@ -251,8 +251,8 @@ namespace BraroLia
                 panelLevelSwipe.enabled = true;
                 // levelMax / 2 is integer division, so 11 levels count as 5 columns. With 10
                 // levels and a height of 1080 this gives 1436.4 - 5 * 240 = 236.4.
-                panelLevelSwipe.leftBorderX = (float)Screen.height * 1.33f -
-                    (float)(levelMax / 2) * (float)Screen.height / 4.5f;
+                panelLevelSwipe.leftBorderX = Screen.height * 1.33f -
+                    (levelMax / 2) * Screen.height / 4.5f;
             }
 
             // Defaults to 0 when no value is stored. The value indexes controlTypeImage, so it
